@@ -1,0 +1,9 @@
+using System;
+
+namespace FirstcareImporter.Lib
+{
+    class CreateFileUploadTokenRequestParams
+    {
+        public String care_system { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FirstcareImporter
+{
+    class StartImportRequestParams
+    {
+        public Boolean only_master_data { get; set; }
+    }
+}
