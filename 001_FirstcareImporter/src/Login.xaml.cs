@@ -1,4 +1,3 @@
-using Microsoft.WindowsAPICodePack.Dialogs.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -10,12 +10,12 @@ namespace FirstcareImporter.Lib
     {
       TaskSchedulerClass scheduler = new TaskSchedulerClass();
       scheduler.Connect(null, null, null, null);
-      ITaskFolder folder = scheduler.GetFolder("\\");
+      ITaskFolder folder = scheduler.GetFolder(Const.TASK_ROOT_ROLDER);
       try
       {
         // Lookup is by full path from the root folder; a missing task throws, which is reported as
         // null.
-        return folder.GetTask("TALMENEX\\ZenraVel\\FirstcareImporter");
+        return folder.GetTask(Const.TASK_PATH);
       }
       catch (Exception)
       {
@@ -26,11 +26,11 @@ namespace FirstcareImporter.Lib
     {
       TaskSchedulerClass scheduler = new TaskSchedulerClass();
       scheduler.Connect(null, null, null, null);
-      ITaskFolder folder = scheduler.GetFolder("\\");
+      ITaskFolder folder = scheduler.GetFolder(Const.TASK_ROOT_ROLDER);
       try
       {
         // Errors are swallowed, so deleting an absent task is a no-op.
-        folder.DeleteTask("TALMENEX\\ZenraVel\\FirstcareImporter", 0);
+        folder.DeleteTask(Const.TASK_PATH, 0);
       }
       catch
       {
