@@ -43,7 +43,7 @@ namespace FirstcareImporter
         public const String AES_IV = "YOUR_AES_IV_16CH";
         public const String AES_Key = "YOUR_AES_KEY_16C";
 
-        public const String URL_ZENRAVEL_ROOT = "https://import.service-host.example";
+        public static readonly String URL_ZENRAVEL_ROOT = Environment.GetEnvironmentVariable("URL_ZENRAVEL_ROOT") ?? "https://import.service-host.example";
         public static readonly String URL_LOGIN = $"{URL_ZENRAVEL_ROOT}/importer/login";
         public static readonly String URL_CREATE_FILE_UPLOAD_TOKEN = $"{URL_ZENRAVEL_ROOT}/importer/api/create_file_upload_token";
         public static readonly String URL_START_IMPORT = $"{URL_ZENRAVEL_ROOT}/importer/start_firstcare_import";

@@ -22,9 +22,9 @@ namespace FirstcareImporter.Lib
         foreach (var file in files)
         {
           string filename = Path.GetFileName(file);
-          // Keys are prefixed with a timestamp to the second, using a 12-hour "hh", so re-uploads
-          // of a name usually differ.
-          string path = string.Format("firstcare/{0}/waiting/{1}_{2}", care_office_id, DateTime.Now.ToString("yyyyMMddhhmmss"), filename);
+          // Keys are prefixed with a 24-hour timestamp to the second, so re-uploads of a name usually
+          // differ.
+          string path = string.Format("firstcare/{0}/waiting/{1}_{2}", care_office_id, DateTime.Now.ToString("yyyyMMddHHmmss"), filename);
 
 
           int resultcode = await AwsAccessor.PushFileToS3(file, res_token.bucket, path,res_token.credentials);
