@@ -118,14 +118,14 @@ namespace TaskScheduler
             public IRegisteredTask RegisterTaskDefinition(string path, ITaskDefinition definition, int flags,
                 object userId, object password, _TASK_LOGON_TYPE logonType, object sddl)
             {
-                var task = new RegisteredTask { Definition = definition };
+                var task = new RegisteredTask();
                 lock (Tasks) Tasks[FullPath(path)] = task;
                 return task;
             }
         }
     }
 
-    public class RegisteredTask : IRegisteredTask { public ITaskDefinition Definition { get; set; } }
+    internal class RegisteredTask : IRegisteredTask { }
 
     internal class TaskDefinition : ITaskDefinition
     {
@@ -138,11 +138,7 @@ namespace TaskScheduler
 
     internal class RegistrationInfo : IRegistrationInfo { public string Author { get; set; } public string Description { get; set; } }
 
-    internal class ActionCollection : IActionCollection
-    {
-        public readonly List<IAction> Items = new List<IAction>();
-        public IAction Create(_TASK_ACTION_TYPE type) { var action = new ExecAction(); Items.Add(action); return action; }
-    }
+    internal class ActionCollection : IActionCollection { public IAction Create(_TASK_ACTION_TYPE type) { return new ExecAction(); } }
 
     internal class ExecAction : IExecAction
     {
@@ -151,11 +147,7 @@ namespace TaskScheduler
         public string WorkingDirectory { get; set; }
     }
 
-    internal class TriggerCollection : ITriggerCollection
-    {
-        public readonly List<ITrigger> Items = new List<ITrigger>();
-        public ITrigger Create(_TASK_TRIGGER_TYPE2 type) { var trigger = new TimeTrigger(); Items.Add(trigger); return trigger; }
-    }
+    internal class TriggerCollection : ITriggerCollection { public ITrigger Create(_TASK_TRIGGER_TYPE2 type) { return new TimeTrigger(); } }
 
     internal class TimeTrigger : ITimeTrigger
     {

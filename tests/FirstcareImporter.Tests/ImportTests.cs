@@ -25,14 +25,13 @@ namespace FirstcareImporter.Tests
             return client;
         }
 
-        private static string ReadFolderWith(params string[] names)
+        private static void ReadFolderWith(params string[] names)
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             foreach (var name in names) File.WriteAllText(Path.Combine(dir, name), name);
             DataRepository.SetReadFolder(dir);
             DataRepository.SetCareOfficeId(OfficeId);
-            return dir;
         }
 
         [Fact]
