@@ -38,8 +38,8 @@ namespace FirstcareImporter
                         _loginButton.IsEnabled = false;
                         ImportTask task = new ImportTask();
                         await task.Exec(client, false);
-                        App.Current.Shutdown();
                     }
+                    App.Current.Shutdown();
                 }
             }
             else
