@@ -192,13 +192,13 @@ namespace FirstcareImporter
                         MessageBox.Show("タスクを登録しました");
                         CheckTaskState();
                     }
-                    catch (UnauthorizedAccessException e1)
+                    catch (UnauthorizedAccessException)
                     {
-                        throw e1;
+                        MessageBox.Show("タスクを登録する権限がありません。管理者として実行してください");
                     }
                     catch (Exception e2)
                     {
-                        throw e2;
+                        MessageBox.Show($"タスクの登録に失敗しました\n{e2.Message}");
                     }
                     finally
                     {
