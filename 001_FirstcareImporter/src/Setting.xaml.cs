@@ -213,7 +213,7 @@ namespace FirstcareImporter
             }
             finally
             {
-                btnImport.IsEnabled = true;
+                btnImport.IsEnabled = Directory.Exists(DataRepository.GetReadFolder());
             }
         }
 
@@ -239,7 +239,7 @@ namespace FirstcareImporter
                 this.labelImportMasterStatus.Foreground = new SolidColorBrush(Colors.Red);
             }
 
-            btnImport.IsEnabled = true;
+            btnImport.IsEnabled = Directory.Exists(DataRepository.GetReadFolder());
             btnImportMasterdata.IsEnabled = true;
         }
 
@@ -265,7 +265,7 @@ namespace FirstcareImporter
                 this.labelImportStatus.Foreground = new SolidColorBrush(Colors.Red);
             }
 
-            btnImport.IsEnabled = true;
+            btnImport.IsEnabled = Directory.Exists(DataRepository.GetReadFolder());
             btnImportMasterdata.IsEnabled = true;
         }
 
