@@ -48,7 +48,7 @@ namespace FirstcareImporter.Lib
         public static String GetReadFolder()
         {
             String folderPath = GetValue(Const.RNAME_READ_FOLDER);
-            if (folderPath == null) folderPath = Const.PATH_DEFAULT_CSV_DIR;
+            if (String.IsNullOrEmpty(folderPath)) folderPath = Const.PATH_DEFAULT_CSV_DIR;
             return folderPath;
         }
 
@@ -107,9 +107,9 @@ namespace FirstcareImporter.Lib
             if (key == null) return 0;
 
             object obj = key.GetValue(Const.RNAME_TASK_HOUR);
+            key.Close();
             if (obj == null) return 0;
             int val = (int)obj;
-            key.Close();
             return val;
         }
 
@@ -119,9 +119,9 @@ namespace FirstcareImporter.Lib
             if (key == null) return 0;
 
             object obj = key.GetValue(Const.RNAME_TASK_MINUTE);
+            key.Close();
             if (obj == null) return 0;
             int val = (int)obj;
-            key.Close();
             return val;
         }
     }
