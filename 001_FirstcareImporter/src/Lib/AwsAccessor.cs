@@ -12,7 +12,8 @@ namespace FirstcareImporter.Lib
     {
         public static async Task<int> PushFileToS3(String srcFilepath, String bucketName, String dstKeyName, FileUploadCredentials uploadCredentials)
         {
-            var transferUtility = new TransferUtility(new AmazonS3Client(uploadCredentials.access_key_id, uploadCredentials.secret_access_key, uploadCredentials.session_token, RegionEndpoint.APNortheast1));
+            var s3Client = new AmazonS3Client(uploadCredentials.access_key_id, uploadCredentials.secret_access_key, uploadCredentials.session_token, RegionEndpoint.APNortheast1);
+            var transferUtility = new TransferUtility(s3Client);
             TransferUtilityUploadRequest req = new TransferUtilityUploadRequest
             {
                 BucketName = bucketName,
@@ -30,6 +31,11 @@ namespace FirstcareImporter.Lib
             catch (System.Exception e)
             {
                 return -2;
+            }
+            finally
+            {
+                transferUtility.Dispose();
+                s3Client.Dispose();
             }
         }
     }
