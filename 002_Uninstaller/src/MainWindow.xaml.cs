@@ -63,6 +63,7 @@ namespace Uninstaller
             }
             catch 
             {
+                MessageBox.Show("アンインストールに失敗しました");
             }
             this.Close();
         }
