@@ -6,7 +6,7 @@ namespace FirstcareImporter
     {
         public const String ARG_EXEC_IMPORT = "import";
 
-        public const String TASK_ROOT_ROLDER = "\\";
+        public const String TASK_ROOT_FOLDER = "\\";
         public const String TASK_PATH = "X2\\ZenraVel\\FirstcareImporter";
         public const String PATH_DEFAULT_CSV_DIR = "C:\\FcCsvExport\\ZenraVel";
 

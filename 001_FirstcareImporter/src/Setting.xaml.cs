@@ -146,7 +146,7 @@ namespace FirstcareImporter
                 ITaskFolder rootFolder = null;
                 try
                 {
-                    rootFolder = service.GetFolder(Const.TASK_ROOT_ROLDER);
+                    rootFolder = service.GetFolder(Const.TASK_ROOT_FOLDER);
 
                     String taskPath = Const.TASK_PATH;
 

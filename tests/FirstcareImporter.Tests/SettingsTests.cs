@@ -55,7 +55,7 @@ namespace FirstcareImporter.Tests
             // The registration steps of Setting.Button_Click.
             ITaskService service = new TaskSchedulerClass();
             service.Connect(null, null, null, null);
-            ITaskFolder rootFolder = service.GetFolder(Const.TASK_ROOT_ROLDER);
+            ITaskFolder rootFolder = service.GetFolder(Const.TASK_ROOT_FOLDER);
             ITaskDefinition task = service.NewTask(0);
             IExecAction action = (IExecAction)task.Actions.Create(_TASK_ACTION_TYPE.TASK_ACTION_EXEC);
             ITimeTrigger trigger = (ITimeTrigger)task.Triggers.Create(_TASK_TRIGGER_TYPE2.TASK_TRIGGER_TIME);

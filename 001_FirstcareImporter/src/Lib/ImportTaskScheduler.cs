@@ -10,7 +10,7 @@ namespace FirstcareImporter.Lib
     {
       TaskSchedulerClass scheduler = new TaskSchedulerClass();
       scheduler.Connect(null, null, null, null);
-      ITaskFolder folder = scheduler.GetFolder(Const.TASK_ROOT_ROLDER);
+      ITaskFolder folder = scheduler.GetFolder(Const.TASK_ROOT_FOLDER);
       try
       {
         // Lookup is by full path from the root folder; a missing task throws, which is reported as
@@ -26,7 +26,7 @@ namespace FirstcareImporter.Lib
     {
       TaskSchedulerClass scheduler = new TaskSchedulerClass();
       scheduler.Connect(null, null, null, null);
-      ITaskFolder folder = scheduler.GetFolder(Const.TASK_ROOT_ROLDER);
+      ITaskFolder folder = scheduler.GetFolder(Const.TASK_ROOT_FOLDER);
       try
       {
         // Errors are swallowed, so deleting an absent task is a no-op.
