@@ -27,7 +27,7 @@ namespace FirstcareImporter
 
             if (cmdLine.Length == 2)
             {
-                if (cmdLine[1].Equals("import"))
+                if (cmdLine[1].Equals(Const.ARG_EXEC_IMPORT))
                 {
                     // インポート実行
                     ZenraVelRequest client = new ZenraVelRequest();

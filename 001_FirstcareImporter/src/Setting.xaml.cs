@@ -86,7 +86,7 @@ namespace FirstcareImporter
 
         private void Button_OpenCsvFolderClick(object sender, RoutedEventArgs e)
         {
-            using (var dialog = new CommonOpenFileDialog { Title = "フォルダを選択してください", InitialDirectory = @"C:\FcCsvExport\ZenraVel", IsFolderPicker = true })
+            using (var dialog = new CommonOpenFileDialog { Title = "フォルダを選択してください", InitialDirectory = Const.PATH_DEFAULT_CSV_DIR, IsFolderPicker = true })
             {
                 if (dialog.ShowDialog() != CommonFileDialogResult.Ok) { return; }
                 String folderPath = dialog.FileName;
