@@ -148,8 +148,6 @@ namespace FirstcareImporter
                 {
                     rootFolder = service.GetFolder(Const.TASK_ROOT_FOLDER);
 
-                    String taskPath = Const.TASK_PATH;
-
                     ITaskDefinition task = service.NewTask(0);
                     IRegistrationInfo regInfo = task.RegistrationInfo;
                     IExecAction action = (IExecAction)task.Actions.Create(_TASK_ACTION_TYPE.TASK_ACTION_EXEC);
@@ -181,7 +179,7 @@ namespace FirstcareImporter
                     try
                     {
                         rootFolder.RegisterTaskDefinition(
-                        taskPath,
+                        Const.TASK_PATH,
                         task,
                         (int)_TASK_CREATION.TASK_CREATE_OR_UPDATE,
                         null,

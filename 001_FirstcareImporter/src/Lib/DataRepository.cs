@@ -109,8 +109,7 @@ namespace FirstcareImporter.Lib
             object obj = key.GetValue(Const.RNAME_TASK_HOUR);
             key.Close();
             if (obj == null) return 0;
-            int val = (int)obj;
-            return val;
+            return (int)obj;
         }
 
         public static int GetTaskStartMinute()
@@ -121,8 +120,7 @@ namespace FirstcareImporter.Lib
             object obj = key.GetValue(Const.RNAME_TASK_MINUTE);
             key.Close();
             if (obj == null) return 0;
-            int val = (int)obj;
-            return val;
+            return (int)obj;
         }
     }
 }
